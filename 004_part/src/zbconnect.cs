@@ -64,27 +64,27 @@ CurrentFile = null;
 for(int index = 0; index < sqlFiles.Length; index++){
 CurrentFile = index;
 // Each entry is quoted so that file names containing spaces stay a single argument.
-fileArgs.Add("\"-open:config\\sql\\" + sqlFiles[index].ToString() + "\"");
+fileArgs.Add("\"-open:config\\sql\\" + sqlFiles[index].Name + "\"");
 }
 CurrentFile = null;
 for(int index = 0; index < listFiles.Length; index++){
 CurrentFile = index;
-fileArgs.Add("\"-open:config\\lists\\" + listFiles[index].ToString() + "\"");
+fileArgs.Add("\"-open:config\\lists\\" + listFiles[index].Name + "\"");
 }
 CurrentFile = null;
 for(int index = 0; index < wbvFiles.Length; index++){
 CurrentFile = index;
-fileArgs.Add("\"-open:config\\" + wbvFiles[index].ToString() + "\"");
+fileArgs.Add("\"-open:config\\" + wbvFiles[index].Name + "\"");
 }
 CurrentFile = null;
 for(int index = 0; index < wbFiles.Length; index++){
 CurrentFile = index;
-fileArgs.Add("\"-open:config\\" + wbFiles[index].ToString() + "\"");
+fileArgs.Add("\"-open:config\\" + wbFiles[index].Name + "\"");
 }
 CurrentFile = null;
 for(int index = 0; index < readFiles.Length; index++){
 CurrentFile = index;
-fileArgs.Add("\"-open:config\\" + readFiles[index].ToString() + "\"");
+fileArgs.Add("\"-open:config\\" + readFiles[index].Name + "\"");
 }
 Procc.StartInfo.FileName = "utilities\\scite.exe";
 // Doubles every backslash in the joined argument string before it is passed to the editor, so
