@@ -87,6 +87,7 @@ namespace DRAVARIO.CustomerDBAccess
             // The true flag exposes the client's members globally, so scripts can use them without
             // the "easyship." prefix.
             m_oScriptControl.AddObject("easyship", m_oClient, true);
+            m_oScriptControl.AddObject("Debug", new Debug(this), false);
         }
 
         private string ReadScriptFile(string sFileName)
