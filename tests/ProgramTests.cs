@@ -21,15 +21,23 @@ public class ProgramTests
         return Process.Start(info);
     }
 
+    /// <summary>
+    /// Whether the program ends in time; one that does not is ended, so no test waits on it.
+    /// </summary>
+    private static bool EndsWithin(Process program, int milliseconds)
+    {
+        bool ended = program.WaitForExit(milliseconds);
+        if (!ended)
+            program.Kill();
+        return ended;
+    }
+
     [Fact]
     public void NoticeWaitsForOk()
     {
         using (Process notice = StartMono("voidedWarranty.exe", Path.GetTempPath()))
         {
-            bool ended = notice.WaitForExit(4000);
-            if (!ended)
-                notice.Kill();
-            Assert.False(ended);
+            Assert.False(EndsWithin(notice, 4000));
         }
     }
 
@@ -58,8 +66,8 @@ public class ProgramTests
     {
         using (Process launcher = StartMono("ZBConnect.exe", LayOutInstallation()))
         {
+            Assert.True(EndsWithin(launcher, 15000));
             string[] lines = launcher.StandardOutput.ReadToEnd().Split('\n').Where(l => l != "").ToArray();
-            launcher.WaitForExit();
             Assert.Equal(new[] { "xsdviewer.hta", "zbconnect.hta" }, lines.Take(2).OrderBy(l => l));
             Assert.Equal(EditorLine, lines[2]);
         }
@@ -73,8 +81,8 @@ public class ProgramTests
             Assert.Equal("zbconnect.hta", launcher.StandardOutput.ReadLine());
             Assert.False(launcher.WaitForExit(4000));
             Process.Start("xdotool", "key Return").WaitForExit();
+            Assert.True(EndsWithin(launcher, 15000));
             Assert.Equal(EditorLine, launcher.StandardOutput.ReadLine());
-            launcher.WaitForExit();
         }
     }
 }
