@@ -40,15 +40,21 @@ public class HostExample
         if (sAction == "GetAvailableCustomerSqlCommand")
             return dbAccess.GetAvailableCustomerSqlCommand();
 
-        XmlDocument request = new XmlDocument();
+        Func<XmlDocument, XmlDocument> requestAction = null;
         switch (sAction)
         {
-            case "GetShipment": request.Load(args[1]); return dbAccess.GetShipment(request);
-            case "UpdateShipment": request.Load(args[1]); return dbAccess.UpdateShipment(request);
-            case "UpdateDeletedShipment": request.Load(args[1]); return dbAccess.UpdateDeletedShipment(request);
-            case "ReadConsignee": request.Load(args[1]); return dbAccess.ReadConsignee(request);
-            case "InsertConsignee": request.Load(args[1]); return dbAccess.InsertConsignee(request);
-            case "UpdateConsignee": request.Load(args[1]); return dbAccess.UpdateConsignee(request);
+            case "GetShipment": requestAction = dbAccess.GetShipment; break;
+            case "UpdateShipment": requestAction = dbAccess.UpdateShipment; break;
+            case "UpdateDeletedShipment": requestAction = dbAccess.UpdateDeletedShipment; break;
+            case "ReadConsignee": requestAction = dbAccess.ReadConsignee; break;
+            case "InsertConsignee": requestAction = dbAccess.InsertConsignee; break;
+            case "UpdateConsignee": requestAction = dbAccess.UpdateConsignee; break;
+        }
+        if (requestAction != null && args.Length == 2)
+        {
+            XmlDocument request = new XmlDocument();
+            request.Load(args[1]);
+            return requestAction(request);
         }
         throw new ArgumentException("Usage: HostExample.exe GetShipment <Piece|Shipment|WaybillNumber> <value> | <action> <request.xml> | ImportConsignees | GetAvailableCustomerSqlCommand");
     }
