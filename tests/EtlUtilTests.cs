@@ -202,8 +202,9 @@ public class EtlUtilTests
         Assert.True(util.SetXmlFieldValue(root, "Piece/2/Id", "b"));
         Assert.True(util.SetXmlFieldValue(root, "Piece/1/Id", "a"));
         Assert.True(util.SetXmlFieldValue(root, "Address/City", "Porto"));
+        Assert.True(util.SetXmlFieldValue(root, "Id", "s"));
         Assert.False(util.SetXmlFieldValue(root, "3/Id", "c"));
-        Assert.Equal("<Piece><Id>a</Id></Piece><Piece><Id>b</Id></Piece><Address><City>Porto</City></Address>", root.InnerXml);
+        Assert.Equal("<Piece><Id>a</Id></Piece><Piece><Id>b</Id></Piece><Address><City>Porto</City></Address><Id>s</Id>", root.InnerXml);
     }
 
     [Fact]
@@ -282,7 +283,8 @@ public class EtlUtilTests
         xml.RemoveChild(xml.GetRootNode(doc), "Missing");
 
         Assert.Same(city, xml.CreatePath(doc, "Shipment/Address/City"));
-        Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\"?><Root><First /><Shipment><Address><City Type=\"Key\">Porto</City></Address></Shipment></Root>", doc.OuterXml);
+        xml.CreatePath(doc, "Shipment/City");
+        Assert.Equal("<?xml version=\"1.0\" encoding=\"utf-8\"?><Root><First /><Shipment><Address><City Type=\"Key\">Porto</City></Address><City /></Shipment></Root>", doc.OuterXml);
         Assert.Equal(2, xml.GetNodeChildrenCount(xml.GetRootNode(doc)));
         xml.RemoveChild(xml.GetRootNode(doc), "First");
         Assert.Equal("Porto", xml.GetNodeInnerText(xml.SelectSingleNode(doc, "//City")));

@@ -250,7 +250,7 @@ namespace DRAVARIO.EtlUtil
 				}
 				else
 				{
-					XmlElement xmlElement = (XmlElement)rootElement.SelectSingleNode("descendant::" + sSubString);
+					XmlElement xmlElement = (XmlElement)rootElement.SelectSingleNode("child::" + sSubString);
 					if (xmlElement == null)
 					{
 						XmlElement xmlNode = doc.CreateElement(sSubString);
@@ -299,7 +299,7 @@ namespace DRAVARIO.EtlUtil
 			}
 			while (iIterator < iArrLength)
 			{
-				XmlElement xmlElement = (XmlElement)rootElement.SelectSingleNode("descendant::" + arrString[iIterator]);
+				XmlElement xmlElement = (XmlElement)rootElement.SelectSingleNode("child::" + arrString[iIterator]);
 				if ((xmlElement == null) || (bLastIsNumber && ((iArrLength - iIterator) == 1))) 	//fix index
 				{
 					XmlElement xmlNode = doc.CreateElement(arrString[iIterator++]);

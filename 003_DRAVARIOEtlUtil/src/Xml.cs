@@ -138,7 +138,7 @@ namespace DRAVARIO.EtlUtil
 			for (int i = 0; i < iCount; i++)
 			{
 				string sElementName = parsedPath[i];
-				newNode = SelectSingleNode(sourceNode, "descendant::" + sElementName);
+				newNode = SelectSingleNode(sourceNode, "child::" + sElementName);
 				if (newNode == null)
 				{
 					newNode = xmlDoc.CreateElement(sElementName);
