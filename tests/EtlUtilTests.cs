@@ -151,7 +151,7 @@ public class EtlUtilTests
         DataTable table = ds.Tables.Add();
         foreach (string column in new[] { "Shipment_Id", "Shipment_Piece_1", "Shipment_Piece_2" })
             table.Columns.Add(column);
-        XmlDocument doc = Load("<Req><Shipment><Id Type=\"Key\">O'Neil</Id><Piece>a</Piece><Piece>b</Piece><Extra>z</Extra></Shipment></Req>");
+        XmlDocument doc = Load("<Req><Shipment><Id Type=\"Key\">O'Neil</Id><Piece>a</Piece><Piece>b</Piece><Piece>c</Piece><Extra>z</Extra></Shipment></Req>");
 
         util.ReadXmlToDataSet(doc.DocumentElement, ref ds);
         ds.AcceptChanges();

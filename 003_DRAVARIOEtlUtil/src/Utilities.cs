@@ -69,7 +69,7 @@ namespace DRAVARIO.EtlUtil
 				GetFlatNodeValue(child, sName + child.Name + "_", ref shipmentDataRow);
 			}
 
-			if (!haveAttrib) 
+			if (!haveAttrib && sName.Length > 0) 
 			{
 				sName = sName.Substring(0, sName.Length-1);
 				if(shipmentDataRow.Table.Columns.Contains(sName))
@@ -87,14 +87,18 @@ namespace DRAVARIO.EtlUtil
 			
 					if(shipmentDataRow.Table.Columns.Contains(sName + strIncrement))
 					{
-						while(shipmentDataRow.Table.Columns[sName + strIncrement].ExtendedProperties.Contains("HasValue"))
+						while(shipmentDataRow.Table.Columns.Contains(sName + strIncrement) && shipmentDataRow.Table.Columns[sName + strIncrement].ExtendedProperties.Contains("HasValue"))
 						{
 							iIncrement++;
 							strIncrement = "_" + iIncrement;
 						}
 
-						shipmentDataRow[sName + strIncrement] = xmlElement.InnerText;
-						shipmentDataRow.Table.Columns[sName + strIncrement].ExtendedProperties.Add("HasValue", "Yes");				
+						// a repeat beyond the last numbered column has nowhere to go
+						if(shipmentDataRow.Table.Columns.Contains(sName + strIncrement))
+						{
+							shipmentDataRow[sName + strIncrement] = xmlElement.InnerText;
+							shipmentDataRow.Table.Columns[sName + strIncrement].ExtendedProperties.Add("HasValue", "Yes");				
+						}
 					}
 				}
 			}
