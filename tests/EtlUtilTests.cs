@@ -260,11 +260,11 @@ public class EtlUtilTests
             Task serve = Task.Run(() =>
             {
                 HttpListenerContext context = listener.GetContext();
-                byte[] body = Encoding.ASCII.GetBytes(new string('r', 10000));
+                byte[] body = Encoding.UTF8.GetBytes("São Tomé " + new string('r', 10000));
                 context.Response.OutputStream.Write(body, 0, body.Length);
                 context.Response.Close();
             });
-            Assert.Equal(new string('r', 10000), util.ReadFromURL(url));
+            Assert.Equal("São Tomé " + new string('r', 10000), util.ReadFromURL(url));
             serve.Wait();
         }
     }

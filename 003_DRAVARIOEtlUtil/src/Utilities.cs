@@ -41,22 +41,26 @@ namespace DRAVARIO.EtlUtil
 			Byte[] bytes = new Byte[8192];
 			
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sURL);		
-			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-						    
-			Stream responseStream = response.GetResponseStream();
-			string sTemp = null;
-			int count = 0;
-
-			do 
+			using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
 			{
-				count = responseStream.Read(bytes, 0, bytes.Length);
-				if (count != 0)
+				Stream responseStream = response.GetResponseStream();
+				string sTemp = null;
+				int count = 0;
+				// a character's bytes may be split across two reads
+				Decoder decoder = System.Text.Encoding.UTF8.GetDecoder();
+				char[] chars = new char[System.Text.Encoding.UTF8.GetMaxCharCount(bytes.Length)];
+
+				do 
 				{
-					sTemp = System.Text.Encoding.ASCII.GetString(bytes, 0, count);
-					sb.Append(sTemp);
+					count = responseStream.Read(bytes, 0, bytes.Length);
+					if (count != 0)
+					{
+						sTemp = new string(chars, 0, decoder.GetChars(bytes, 0, count, chars, 0));
+						sb.Append(sTemp);
+					}
 				}
+				while (count > 0); // any more data to read?
 			}
-			while (count > 0); // any more data to read?
 			return sb.ToString();
 		}
 
