@@ -78,6 +78,9 @@ public class DBAccessTests
         Exception scriptError = Assert.ThrowsAny<Exception>(() => dbAccess.UpdateShipment(Request()));
         Assert.StartsWith("Error in [ UpdateShipment.js - Line: 2 ]: ", scriptError.Message);
         Assert.Equal("no database", Assert.ThrowsAny<Exception>(() => dbAccess.GetShipment(Request())).Message);
+        File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("windir"), "UpdateShipment.js"), "xmlResponse = xmlRequest;");
+        XmlDocument request = Request();
+        Assert.Same(request, dbAccess.UpdateShipment(request));
     }
 
     [Fact]

@@ -239,22 +239,22 @@ namespace DRAVARIO.CustomerDBAccess
         {
             XmlDocument xmlRet=null;
 	
-			// Reset the shared client before each run so a response from an earlier action cannot
-			// be returned again.
+			// Reset the shared client before each run so a response or failure from an earlier
+			// action cannot be returned again.
 			m_oClient.xmlRequest  = xmlDoc;
 			m_oClient.xmlResponse = null;
+			m_oClient.bException  = false;
 			m_oClient.sFunctionName = sFunctionName;
 	
 			string sCode = ReadScriptFile(m_sActionsPath + "\\" + sJScriptFileName);
 	
-			// Code is added to the same engine on every call, so functions from earlier scripts
-			// stay defined and same-named ones are replaced.
-			m_oScriptControl.AddCode(sCode);
-
 			try
 			{
-				// Evaluating an empty expression turns any error raised while the added code ran
-				// into a catchable exception, with the script line taken from the control.
+				// Code is added to the same engine on every call, so functions from earlier scripts
+				// stay defined and same-named ones are replaced.
+				m_oScriptControl.AddCode(sCode);
+				// An error raised while the added code ran is caught here, with the script line
+				// taken from the control.
 				m_oScriptControl.Eval("");
 			}
 			catch
@@ -264,8 +264,7 @@ namespace DRAVARIO.CustomerDBAccess
 				throw e;
 			}
 
-			// Scripts report handled failures through this flag instead of throwing. It is not
-			// cleared here, so once set it stays set on this client.
+			// Scripts report handled failures through this flag instead of throwing.
 			if (m_oClient.bException)
 			{
 				CustomerDBAcessException e = new CustomerDBAcessException(m_oClient.sExceptionMessage);

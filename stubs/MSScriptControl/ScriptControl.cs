@@ -24,7 +24,6 @@ namespace MSScriptControl
     public class ScriptControlClass
     {
         private readonly Engine engine;
-        private bool errorPending;
 
         public string Language { get; set; }
         public Error Error { get; private set; }
@@ -64,39 +63,34 @@ namespace MSScriptControl
         }
 
         /// <summary>
-        /// Runs the code in the one engine; an error is kept for Eval and Error instead of thrown.
+        /// Runs the code in the one engine; an error is kept for Error and thrown, as the control
+        /// raises it.
         /// </summary>
         public void AddCode(string code)
         {
-            errorPending = false;
             try
             {
                 engine.Execute(code);
             }
             catch (JavaScriptException e)
             {
-                Keep(e.Location.Start.Line, e.Message);
+                throw Keep(e.Location.Start.Line, e.Message);
             }
             catch (Exception e)
             {
-                Keep(0, e.Message);
+                throw Keep(0, e.Message);
             }
         }
 
         public object Eval(string expression)
         {
-            if (errorPending)
-            {
-                errorPending = false;
-                throw new COMException(Error.Description);
-            }
             return engine.Evaluate(expression).ToObject();
         }
 
-        private void Keep(int line, string description)
+        private COMException Keep(int line, string description)
         {
             Error = new Error { Line = line, Description = description };
-            errorPending = true;
+            return new COMException(description);
         }
 
         /// <summary>
