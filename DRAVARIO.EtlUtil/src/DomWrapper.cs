@@ -57,7 +57,7 @@ namespace DRAVARIO.EtlUtil
 		public object GetData(string sFieldName)
 		{
 			string sXmlPath = ConvertToXpath(sFieldName);
-			TransField s_oTransField = new TransField();
+			TransField oField = new TransField();
 
 
 			// First looks for the path as a direct child of the current root; SetDom must be
@@ -87,19 +87,19 @@ namespace DRAVARIO.EtlUtil
 					sErrInfo += "the field name \"" + sFieldName + "\" used in \"GetData\" call, does not exist.";
 					if (dbgObject != null) dbgObject.WriteLine(sErrInfo);
 
-					s_oTransField.Attrib = null ;
-					s_oTransField.Value  = "";
-					return s_oTransField;
+					oField.Attrib = null ;
+					oField.Value  = "";
+					return oField;
 				}
 			}
 			// The Type attribute, when present, is passed back as the field's type tag.
 			if (oNode.HasAttribute("Type"))
-				s_oTransField.Attrib = oNode.GetAttribute("Type");
+				oField.Attrib = oNode.GetAttribute("Type");
 			else
-				s_oTransField.Attrib = null;
+				oField.Attrib = null;
 
-			s_oTransField.Value = oNode.InnerText;
-			return s_oTransField;
+			oField.Value = oNode.InnerText;
+			return oField;
 		}
 		public void SetData(string sFieldName,TransField oField)
 		{

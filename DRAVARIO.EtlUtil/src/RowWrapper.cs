@@ -97,7 +97,7 @@ namespace DRAVARIO.EtlUtil
 				if (oField.Value.ToString() != "")
 					oDataRow[sFieldName] = Convert.ToDouble(oField.Value);
 				else
-					oDataRow[sFieldName] = (double)0.0;
+					oDataRow[sFieldName] = 0.0;
 			}
 			else if (dcCol.DataType == System.Type.GetType("System.String"))
 			{

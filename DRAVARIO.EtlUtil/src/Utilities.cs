@@ -66,14 +66,14 @@ namespace DRAVARIO.EtlUtil
 
         private void GetFlatNodeValue(XmlElement xmlElement, string sName, ref DataRow shipmentDataRow)
         {
-			bool haveAttrib = false;
+			bool hasChildren = false;
 			foreach (XmlElement child in xmlElement.SelectNodes("child::*"))
 			{
-				haveAttrib = true;
+				hasChildren = true;
 				GetFlatNodeValue(child, sName + child.Name + "_", ref shipmentDataRow);
 			}
 
-			if (!haveAttrib && sName.Length > 0) 
+			if (!hasChildren && sName.Length > 0) 
 			{
 				sName = sName.Substring(0, sName.Length-1);
 				if(shipmentDataRow.Table.Columns.Contains(sName))
@@ -544,22 +544,22 @@ namespace DRAVARIO.EtlUtil
 
 		internal int InsertValueToSql(ref string sQuery, string sValue, int iCurrentIndex)
 		{
-			int ifIndex = sQuery.IndexOf('?', iCurrentIndex);
-			if (ifIndex == -1)
+			int iIndex = sQuery.IndexOf('?', iCurrentIndex);
+			if (iIndex == -1)
 				return -1;
-			string sTempQuery = sQuery.Substring(0, ifIndex);
-			string sTempQuery2 = sQuery.Substring(ifIndex + 1, sQuery.Length - ifIndex - 1);
+			string sTempQuery = sQuery.Substring(0, iIndex);
+			string sTempQuery2 = sQuery.Substring(iIndex + 1, sQuery.Length - iIndex - 1);
 			sQuery = sTempQuery + sValue + sTempQuery2;
-			return ifIndex + sValue.Length + 1;
+			return iIndex + sValue.Length + 1;
 		}
 
 		public string BuildQueryState(string sSqlStatement, string sWhereFilter)
 		{
 			string sSqlQuery;
 			string sTemp = sSqlStatement.ToUpper();
-			int iCount = sTemp.IndexOf("WHERE");
+			int iIndex = sTemp.IndexOf("WHERE");
 
-			if (iCount > -1)
+			if (iIndex > -1)
 			{
 				sSqlQuery = sSqlStatement + " and " + sWhereFilter;
 			}

@@ -20,12 +20,12 @@ BackslashPattern = new Regex("\\\\");
 }
 // One Process object is reused for all three launches, so FileName and Arguments must be set
 // before each Start call.
-Process Procc = new System.Diagnostics.Process();
-proc = Procc;
-Procc.EnableRaisingEvents = false;
-Procc.StartInfo.FileName = "utilities\\zbconnect.hta";
+Process process = new System.Diagnostics.Process();
+proc = process;
+process.EnableRaisingEvents = false;
+process.StartInfo.FileName = "utilities\\zbconnect.hta";
 try{
-Procc.Start();
+process.Start();
 }
 catch(Exception Ex){
 ReadError = Ex;
@@ -34,9 +34,9 @@ System.Windows.Forms.MessageBox.Show(msg, "ZBConnect", MessageBoxButtons.OK, Mes
 }
 // Runs even when the read utility failed, because each launch has its own catch block that shows a
 // message and continues.
-Procc.StartInfo.FileName = "utilities\\xsdviewer.hta";
+process.StartInfo.FileName = "utilities\\xsdviewer.hta";
 try{
-Procc.Start();
+process.Start();
 }
 catch(Exception Ex){
 XsdError = Ex;
@@ -86,12 +86,12 @@ for(int index = 0; index < readFiles.Length; index++){
 CurrentFile = index;
 fileArgs.Add("\"-open:config\\" + readFiles[index].Name + "\"");
 }
-Procc.StartInfo.FileName = "utilities\\scite.exe";
+process.StartInfo.FileName = "utilities\\scite.exe";
 // Doubles every backslash in the joined argument string before it is passed to the editor, so
 // "config\sql\a.txt" becomes "config\\sql\\a.txt".
-Procc.StartInfo.Arguments = BackslashPattern.Replace(string.Join(" ", fileArgs), "\\\\");
+process.StartInfo.Arguments = BackslashPattern.Replace(string.Join(" ", fileArgs), "\\\\");
 try{
-Procc.Start();
+process.Start();
 }
 catch(Exception Ex){
 SciteError = Ex;
@@ -107,10 +107,10 @@ new string[]{
 "mscorlib, Version=1.0.5000.0, Culture=neutral, PublicKeyToken=b77a5c561934e089",
 "System.Windows.Forms, Version=1.0.5000.0, Culture=neutral, PublicKeyToken=b77a5c561934e089",
 "System, Version=1.0.5000.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"});
-ToolLauncher prn = new ToolLauncher(Globals);
+ToolLauncher launcher = new ToolLauncher(Globals);
 // The launcher must be pushed onto the engine's scope before LaunchTools runs, and it is popped
 // once that call returns.
-Globals.engine.PushScriptObject(prn);
-prn.LaunchTools();
+Globals.engine.PushScriptObject(launcher);
+launcher.LaunchTools();
 Globals.engine.PopScriptObject();
 }}
