@@ -6,8 +6,6 @@ namespace DRAVARIO.CustomerDBAccess
     using DRAVARIO.CustomerDBAccessInt;
     using System.IO;
 
-    public delegate void DebugMsgHandler(object sender, Object eventArg);
-
     public class CustDBConfig
     {
         private XmlDocument           xmlDoc;
@@ -65,9 +63,6 @@ namespace DRAVARIO.CustomerDBAccess
         private Client              m_oClient;
         public event DRAVARIO.CustomerDBAccessInt.DebugMsgHandler DebugEvent;
 
-        private string m_sSearchText = "";
-        private string m_sDbgScriptName = "";
-
         public DBAccess()
         {
             // Both paths come from the DbConnect section of the machine-wide config, so
@@ -97,9 +92,6 @@ namespace DRAVARIO.CustomerDBAccess
             {
                 sCode = oReader.ReadToEnd();
             }
-            // Records the last script loaded for debug output; it is set only after a successful
-            // read.
-            m_sDbgScriptName = sFileName;
             return sCode;
         }
 
@@ -164,9 +156,6 @@ namespace DRAVARIO.CustomerDBAccess
                     break;
                 }	
             }
-
-            // Remembered for the script side; it is set before the run so it matches this request.
-            m_sSearchText = sSearchFieldType;
 
             return GetShipment(xmlDocument);
             
